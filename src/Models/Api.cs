@@ -9,7 +9,7 @@ namespace Multi_product_Licensing.Models
     public static class Api
     {
 
-        static string m_strUrlRoot = "https://licensing.example/";
+        static string m_strUrlRoot = Environment.GetEnvironmentVariable("LICENSING_URL_ROOT") ?? "https://licensing.example/";
         static string m_strUrlVersion = "version=2";
 
         public static List<LicenseInfo> MultLicInfoGet(string key, ref string errorMsg)

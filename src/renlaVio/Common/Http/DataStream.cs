@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Collections.Generic;
 
-namespace Multi_product_Licensing
+namespace renlaVio.Common.Http
 {
     public class DataStream
     {
@@ -122,7 +122,7 @@ namespace Multi_product_Licensing
             get { return this.m_DateTimeOfReceiveData; }
             protected set
             {
-                this.m_DateTimeOfReceiveData = DateTime.UtcNow;
+                this.m_DateTimeOfReceiveData = value;
             }
         }
 

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Multi_product_Licensing
+{
+    public partial class App : Application
+    {
+    }
+}

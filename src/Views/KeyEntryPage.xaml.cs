@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Multi_product_Licensing.Views
+{
+    public partial class KeyEntryPage : Page
+    {
+        public KeyEntryPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
