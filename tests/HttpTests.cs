@@ -4,7 +4,6 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace Multi_product_Licensing.Tests
@@ -27,20 +26,13 @@ namespace Multi_product_Licensing.Tests
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();
-            new Thread(() =>
+            listener.BeginGetContext(result =>
             {
-                while (listener.IsListening)
-                {
-                    try
-                    {
-                        HttpListenerContext context = listener.GetContext();
-                        byte[] body = Encoding.ASCII.GetBytes("[ET-20240102]payload[-ET]\r\n");
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                    catch (Exception) { }
-                }
-            }) { IsBackground = true }.Start();
+                HttpListenerContext context = listener.EndGetContext(result);
+                byte[] body = Encoding.ASCII.GetBytes("[ET-20240102]payload[-ET]\r\n");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }, null);
 
             DataStream stream = new DataStream(url + "License/Test.php");
             listener.Close();
