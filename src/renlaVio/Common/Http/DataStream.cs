@@ -90,6 +90,7 @@ namespace renlaVio.Common.Http
                 // Blocks until the callback signals. The callback signals after both success and
                 // failure, so the wait returns either way.
                 readReadyEvent.WaitOne();
+                readReadyEvent.Close();
                 // A reply with an empty body and no exception still counts as an error.
                 if (dataReceived.Length == 0 && String.IsNullOrEmpty(this.m_strError))
                 {
