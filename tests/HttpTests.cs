@@ -68,7 +68,7 @@ namespace Multi_product_Licensing.Tests
             Assert.Equal("", Api.BridgeInstallCode("INST-1", "User"));
             Assert.False(Api.UninstallDimension("INST-1"));
             Assert.False(Api.UninstallBridge("INST-1"));
-            Assert.False(Api.UpdateUserName("INST-1", SiteId.Dimesion(), "User"));
+            Assert.False(Api.UpdateUserName("INST-1", SiteId.Dimension(), "User"));
             Assert.Null(Api.DimensionMaintenanceExpiration("INST-1"));
             Assert.Null(Api.BridgeMaintenanceExpiration("INST-1"));
         }

@@ -19,7 +19,7 @@ namespace Multi_product_Licensing.Models
             urlCmd = m_strUrlRoot + "License/MultLicInfoGet.php";
             urlCmd += $"?Key={key}";
 
-            urlCmd += $"&SiteDim={SiteId.Dimesion()}";
+            urlCmd += $"&SiteDim={SiteId.Dimension()}";
             urlCmd += $"&SiteBridge={SiteId.Bridge()}";
             urlCmd += "&" + m_strUrlVersion;
 
@@ -84,7 +84,7 @@ namespace Multi_product_Licensing.Models
             MaintenanceExpiration dimLicense = null;
             string urlCmd = m_strUrlRoot + "License/MntExpCheck3.php";
             urlCmd += $"?InstID={instId}";
-            urlCmd += $"&SiteDim={SiteId.Dimesion()}";
+            urlCmd += $"&SiteDim={SiteId.Dimension()}";
 
             renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
@@ -132,7 +132,7 @@ namespace Multi_product_Licensing.Models
             string strApiReturn = "";
             string urlCmd = m_strUrlRoot + "License/DirectExec4.php";
             urlCmd += $"?InstID={key}";
-            urlCmd += $"&SiteID={SiteId.Dimesion()}";
+            urlCmd += $"&SiteID={SiteId.Dimension()}";
             if (userName != null)
                 userName = userName.Trim();
             urlCmd += "&User=" + WebUtility.UrlEncode(userName);
@@ -204,7 +204,7 @@ namespace Multi_product_Licensing.Models
             bool uninstalled = false;
             string urlCmd = m_strUrlRoot + "License/UninstallSet2.php";
             urlCmd += $"?InstID={key}";
-            urlCmd += $"&SiteID={SiteId.Dimesion()}";
+            urlCmd += $"&SiteID={SiteId.Dimension()}";
 
             renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;

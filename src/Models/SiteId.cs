@@ -35,7 +35,7 @@ namespace Multi_product_Licensing.Models
             return hdserial;
         }
 
-        static public string Dimesion()
+        static public string Dimension()
         {
             uint hdSerial = DriveSerialNumber();
             uint hdSerial2 = 0xFFFF & hdSerial;

@@ -80,7 +80,7 @@ namespace Multi_product_Licensing.ViewModels
 
         private void UpdateUserName(LicenseInfo license)
         {
-            string site = license.Description.Contains("Dimension") ? SiteId.Dimesion() : SiteId.Bridge();
+            string site = license.Description.Contains("Dimension") ? SiteId.Dimension() : SiteId.Bridge();
             bool updated = Api.UpdateUserName(license.InstalledId, site, UserName);
 
             if (updated)
@@ -127,14 +127,14 @@ namespace Multi_product_Licensing.ViewModels
                                 if (info.Concurrent == 1)
                                     installCode += ".C";
 
-                                installCode = installCode + "-" + SiteId.Dimesion();
+                                installCode = installCode + "-" + SiteId.Dimension();
                                 installCode = baseDescr + "-" + Rc4Encoder.Encrypt(installCode, Products.EncryptionKeys[info.ProductAbbreviation]);
 
                                 string installed = installed = DateTime.Now.ToString("MMddyyyy") + ",";
                                 installed += baseDescr + ",";
                                 installed += installCode + ",";
                                 installed += info.InstalledId + ",";
-                                installed += SiteId.Dimesion() + ",";
+                                installed += SiteId.Dimension() + ",";
                                 installed += DimensionMaintenanceExpiration.MaintenanceExpirationDate.ToString("yyMMdd") + ",";
                                 installed += "0,";
                                 installed += "0,";
