@@ -20,13 +20,13 @@ namespace Multi_product_Licensing.Models
         static private uint DriveSerialNumber()
         {
             uint hdserial = 0;
-            uint serialNumLength = 0;
+            uint maxComponentLength = 0;
             System.Text.StringBuilder volName = new System.Text.StringBuilder(256);
-            uint maxLen = 0;
+            uint fileSystemFlags = 0;
             System.Text.StringBuilder sysName = new System.Text.StringBuilder(256);
             try
             {
-                GetVolumeInformation(@"C:\", volName, (uint)volName.Capacity, ref hdserial, ref serialNumLength, ref maxLen, sysName, (uint)sysName.Capacity);
+                GetVolumeInformation(@"C:\", volName, (uint)volName.Capacity, ref hdserial, ref maxComponentLength, ref fileSystemFlags, sysName, (uint)sysName.Capacity);
             }
             catch
             {
