@@ -130,7 +130,7 @@ namespace Multi_product_Licensing.ViewModels
                                 installCode = installCode + "-" + SiteId.Dimension();
                                 installCode = baseDescr + "-" + Rc4Encoder.Encrypt(installCode, Products.EncryptionKeys[info.ProductAbbreviation]);
 
-                                string installed = installed = DateTime.Now.ToString("MMddyyyy") + ",";
+                                string installed = DateTime.Now.ToString("MMddyyyy") + ",";
                                 installed += baseDescr + ",";
                                 installed += installCode + ",";
                                 installed += info.InstalledId + ",";
