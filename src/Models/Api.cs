@@ -23,7 +23,7 @@ namespace Multi_product_Licensing.Models
             urlCmd += $"&SiteBridge={SiteId.Bridge()}";
             urlCmd += "&" + m_strUrlVersion;
 
-            renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
+            DataStream request = new DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
             if (request.ErrorPending() == false)
 			{
@@ -86,7 +86,7 @@ namespace Multi_product_Licensing.Models
             urlCmd += $"?InstID={instId}";
             urlCmd += $"&SiteDim={SiteId.Dimension()}";
 
-            renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
+            DataStream request = new DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
             if (request.ErrorPending() == false)
             {
@@ -110,7 +110,7 @@ namespace Multi_product_Licensing.Models
             urlCmd += $"?site={SiteId.Bridge()}";
             urlCmd += $"&instid={instId}";
 
-            renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
+            DataStream request = new DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
             if (request.ErrorPending() == false)
             {
@@ -137,7 +137,7 @@ namespace Multi_product_Licensing.Models
                 userName = userName.Trim();
             urlCmd += "&User=" + WebUtility.UrlEncode(userName);
 
-            renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
+            DataStream request = new DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
             if (request.ErrorPending() == false)
             {
@@ -162,7 +162,7 @@ namespace Multi_product_Licensing.Models
             urlCmd += $"&instid={key}";
             urlCmd += "&user=" + WebUtility.UrlEncode(userName);
 
-            renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
+            DataStream request = new DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
             if (request.ErrorPending() == false)
             {
@@ -186,7 +186,7 @@ namespace Multi_product_Licensing.Models
             urlCmd += $"?site={SiteId.Bridge()}";
             urlCmd += $"&instid={key}";
 
-            renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
+            DataStream request = new DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
             if (request.ErrorPending() == false)
             {
@@ -206,7 +206,7 @@ namespace Multi_product_Licensing.Models
             urlCmd += $"?InstID={key}";
             urlCmd += $"&SiteID={SiteId.Dimension()}";
 
-            renlaVio.Common.Http.DataStream request = new renlaVio.Common.Http.DataStream(urlCmd);
+            DataStream request = new DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
             if (request.ErrorPending() == false)
             {
@@ -228,7 +228,7 @@ namespace Multi_product_Licensing.Models
 
             urlCmd += "&User=" + WebUtility.UrlEncode(userName);
 
-            renlaVio.Common.Http.DataStream request = new DataStream(urlCmd);
+            DataStream request = new DataStream(urlCmd);
             request.IgnoreSentinelNotFound = true;
             if (request.ErrorPending() == false)
             {

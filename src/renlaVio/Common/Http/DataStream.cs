@@ -55,7 +55,7 @@ namespace renlaVio.Common.Http
             bool success = false;
             try
             {
-                success = renlaVio.Common.Http.ProxyHelper.Instance.SendRequest(url, string.Empty, out dataReceived);
+                success = ProxyHelper.Instance.SendRequest(url, string.Empty, out dataReceived);
             }
             catch (Exception e)
             {
